@@ -26,5 +26,8 @@ namespace Melrovik.Client.AutoUpdater
     /// Raised with progress details while an update downloads.
     /// </summary>
     public delegate void DownloadProgressHandler(object sender, DownloadEventArgs e);
+    public class DownloadEventArgs : EventArgs
+    {
+    }
     public delegate void DownloadErrorHandler(object sender, System.Exception ex);
 }

@@ -35,7 +35,7 @@ namespace Melrovik.Client.AutoUpdater.UI
 
         /// <summary>
         /// Elapsed runs on a thread-pool thread, so label changes must go through Invoke.
-        /// UpgradeOverHandler is called on that thread, not the UI thread.
+        /// UpgradeOverHandler is called once on that thread, not the UI thread, and the timer stops.
         /// </summary>
         private void ShowMsg(object source, ElapsedEventArgs e)
         {
@@ -49,6 +49,7 @@ namespace Melrovik.Client.AutoUpdater.UI
             }
             else
             {
+                ((System.Timers.Timer)source).Stop();
                 this.UpgradeOverHandler();
             }
         }
