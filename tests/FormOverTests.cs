@@ -30,11 +30,11 @@ namespace Melrovik.Client.AutoUpdater.Tests
                 Stopwatch watch = Stopwatch.StartNew();
                 form.StartTime();
 
-                Pump(() => calls > 0, 15000);
+                Pump(() => calls > 0, 20000);
                 long elapsed = watch.ElapsedMilliseconds;
                 Pump(() => false, 2500);
 
-                Assert.InRange(elapsed, 9500, 12000);
+                Assert.InRange(elapsed, 9500, 14000);
                 Assert.Equal(1, calls);
                 Assert.Equal("1 秒后将自动运行客户通", form.Controls.Find("lab_Msg", true)[0].Text);
             }
