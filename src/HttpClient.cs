@@ -113,19 +113,21 @@ namespace Melrovik.Client.AutoUpdater {
         protected override WebResponse GetWebResponse(WebRequest request)
         {
             WebResponse response = null;
+            _webResponse = null;
             try
             {
                 response = base.GetWebResponse(request);
             }
             catch (WebException ex)
             {
-                // Failures are logged and not rethrown. Null is returned and also stored as
-                // Response.
+                // Failures are logged and rethrown, and Response stays null.
                 TraceManager.Error(ex, "HttpClient.GetWebResponse");
+                throw;
             }
             catch (Exception ex)
             {
                 TraceManager.Error(ex, "HttpClient.GetWebResponse");
+                throw;
             }
             _webResponse = response;
             return response;

@@ -35,6 +35,7 @@ namespace Melrovik.Client.AutoUpdater
             {
                 connection.SetPassword(PASSWORD);
             }
+            _usePassword = true;
         }
 
         /// <summary>
@@ -267,6 +268,7 @@ namespace Melrovik.Client.AutoUpdater
             }
             catch (System.Exception e)
             {
+                conn.Close();
                 throw e;
             }
             finally
@@ -467,13 +469,18 @@ namespace Melrovik.Client.AutoUpdater
             {
                 conn.SetPassword(PASSWORD);
             }
-
+            try
             {
                 SQLiteCommand cmd = new SQLiteCommand();
                 PrepareCommand(cmd, conn, null, sql, parms);
                 SQLiteDataReader myReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 cmd.Parameters.Clear();
                 return myReader;
+            }
+            catch (System.Exception e)
+            {
+                conn.Close();
+                throw e;
             }
 
         }

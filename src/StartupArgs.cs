@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Text;
 namespace Melrovik.Client.AutoUpdater
 {
@@ -107,8 +108,9 @@ namespace Melrovik.Client.AutoUpdater
 
         /// <summary>
         /// Writes one self-closing StartupArgs element with an attribute for each property, named
-        /// after the property. Null strings come out as empty attributes and Debug as True or
-        /// False. Example: &lt;StartupArgs Debug="False" ClientVersion="0" ClientType="" ... /&gt;.
+        /// after the property. Null strings come out as empty attributes, other strings are
+        /// XML-escaped, and Debug is True or False.
+        /// Example: &lt;StartupArgs Debug="False" ClientVersion="0" ClientType="" ... /&gt;.
         /// </summary>
         public override string ToString()
         {
@@ -117,13 +119,13 @@ namespace Melrovik.Client.AutoUpdater
             sb.Append("<StartupArgs");
             sb.AppendFormat(" Debug=\"{0}\"", Debug);
             sb.AppendFormat(" ClientVersion=\"{0}\"", ClientVersion);
-            sb.AppendFormat(" ClientType=\"{0}\"", ClientType);
-            sb.AppendFormat(" ApplicationPath=\"{0}\"", ApplicationPath);
+            sb.AppendFormat(" ClientType=\"{0}\"", SecurityElement.Escape(ClientType));
+            sb.AppendFormat(" ApplicationPath=\"{0}\"", SecurityElement.Escape(ApplicationPath));
             sb.AppendFormat(" ProcessID=\"{0}\"", ProcessID);
-            sb.AppendFormat(" ProcessName=\"{0}\"", ProcessName);
-            sb.AppendFormat(" UpdateUrl=\"{0}\"", UpdateUrl);
-            sb.AppendFormat(" AuthoritiesDownloadUrl=\"{0}\"", AuthoritiesDownloadUrl);
-            sb.AppendFormat(" DBConnection=\"{0}\"", DBConnection);
+            sb.AppendFormat(" ProcessName=\"{0}\"", SecurityElement.Escape(ProcessName));
+            sb.AppendFormat(" UpdateUrl=\"{0}\"", SecurityElement.Escape(UpdateUrl));
+            sb.AppendFormat(" AuthoritiesDownloadUrl=\"{0}\"", SecurityElement.Escape(AuthoritiesDownloadUrl));
+            sb.AppendFormat(" DBConnection=\"{0}\"", SecurityElement.Escape(DBConnection));
             sb.Append(" />");
             return sb.ToString();
         }

@@ -24,7 +24,7 @@ namespace Melrovik.Client.AutoUpdater {
         /// <param name="destinationFile"></param>
         public static void CompressFile(string sourceFile, string destinationFile) 
         {
-            // Only a missing source throws; later errors are logged instead.
+            // A missing source throws FileNotFoundException; later errors are logged and rethrown.
             if (!File.Exists(sourceFile))
                 throw new FileNotFoundException();
 
@@ -53,9 +53,8 @@ namespace Melrovik.Client.AutoUpdater {
             }
             catch (Exception ex)
             {
-                // Errors after the existence check are only logged, and the caller gets no
-                // exception.
                 TraceManager.Error(ex.ToString());
+                throw;
             }
             finally
             {
@@ -117,6 +116,7 @@ namespace Melrovik.Client.AutoUpdater {
             catch (Exception ex)
             {
                 TraceManager.Error(ex.ToString());
+                throw;
             }
             finally
             {
@@ -491,9 +491,8 @@ namespace Melrovik.Client.AutoUpdater {
             string mainModuleFileName = string.Empty;
             try
             {
-                // No exception leaves this method. A process that will not exit, or whose
-                // MainModule cannot be read, is logged, and the remaining processes are not
-                // handled.
+                // A MainModule that cannot be read is logged and rethrown. A process that will not
+                // exit is logged, and the remaining processes are not handled.
                 if (processes != null)
                 {
                     foreach (Process p in processes)
@@ -526,6 +525,7 @@ namespace Melrovik.Client.AutoUpdater {
                 // Logs the last main module file name read, which identifies the process being
                 // handled when reading failed.
                 TraceManager.ErrorFmt(ex, "NativeErrorCode:{0} Process.MainModule.FileName:{1}", ex.NativeErrorCode, mainModuleFileName);
+                throw;
             }
             catch (Exception ex)
             {

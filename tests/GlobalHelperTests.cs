@@ -24,18 +24,19 @@ namespace Melrovik.Client.AutoUpdater.Tests
         }
 
         [Fact]
-        public void DecompressFileOfNoGzipKeepsTheDestinationAndLogsAndCompressFileOfNoFileThrows()
+        public void GzipErrorsAreLoggedAndThrownAndACorruptArchiveKeepsTheDestination()
         {
             string dir = TestFolder.New();
             string corrupt = Path.Combine(dir, "bad.gz"), dest = Path.Combine(dir, "dest.txt");
             File.WriteAllText(corrupt, "not gzip at all");
             File.WriteAllText(dest, "old");
 
-            string log = TestFolder.LogOf(() => GlobalHelper.DecompressFile(corrupt, dest));
+            string log = TestFolder.LogOf(() => Assert.ThrowsAny<Exception>(() => GlobalHelper.DecompressFile(corrupt, dest)));
 
             Assert.Equal("old", File.ReadAllText(dest));
             Assert.Contains("[Error]", log);
             Assert.Throws<FileNotFoundException>(() => GlobalHelper.CompressFile(Path.Combine(dir, "none"), dest));
+            Assert.Throws<DirectoryNotFoundException>(() => GlobalHelper.CompressFile(dest, Path.Combine(dir, "none", "dest.gz")));
         }
 
         [Fact]

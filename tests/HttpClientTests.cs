@@ -57,12 +57,15 @@ namespace Melrovik.Client.AutoUpdater.Tests
         }
 
         [Fact]
-        public void AFailedResponseIsLoggedAndLeavesResponseNull()
+        public void AFailedResponseIsLoggedAndThrownAndLeavesResponseNull()
         {
             HttpClient client = new HttpClient();
+            WebException error = null;
+            client.DownloadString(_url + "login");
 
-            string log = TestFolder.LogOf(() => Record.Exception(() => client.DownloadString(_url + "missing")));
+            string log = TestFolder.LogOf(() => error = Assert.Throws<WebException>(() => client.DownloadString(_url + "missing")));
 
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)error.Response).StatusCode);
             Assert.Null(client.Response);
             Assert.Contains("[Error] HttpClient.GetWebResponse", log);
         }

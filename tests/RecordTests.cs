@@ -8,7 +8,8 @@ namespace Melrovik.Client.AutoUpdater.Tests
         [Fact]
         public void StartupArgsToStringIsOneXmlElementWithAnAttributeEachSetting()
         {
-            StartupArgs args = new StartupArgs { Debug = true, ClientVersion = 120, ApplicationPath = "/opt/client", ProcessID = 7 };
+            StartupArgs args = new StartupArgs { Debug = true, ClientVersion = 120, ApplicationPath = "/opt/client", ProcessID = 7,
+                DBConnection = "Data Source=client.db;Password=\"a&b<c\"" };
 
             XElement element = XDocument.Parse(args.ToString()).Root;
 
@@ -18,6 +19,7 @@ namespace Melrovik.Client.AutoUpdater.Tests
             Assert.Equal("120", (string)element.Attribute("ClientVersion"));
             Assert.Equal("/opt/client", (string)element.Attribute("ApplicationPath"));
             Assert.Equal("", (string)element.Attribute("UpdateUrl"));
+            Assert.Equal(args.DBConnection, (string)element.Attribute("DBConnection"));
         }
 
         [Fact]

@@ -56,6 +56,15 @@ namespace Melrovik.Client.AutoUpdater.Tests
         }
 
         [Fact]
+        public void SetPasswordAppliesTheKeyToLaterConnections()
+        {
+            _db.SetPassword();
+
+            // Debian's libsqlite3 has no encryption, so applying the key fails there.
+            Assert.Throws<EntryPointNotFoundException>(() => _db.GetRecordCount("t"));
+        }
+
+        [Fact]
         public void StoresNullParametersAsNullAndImagesAsBytes()
         {
             byte[] image = { 0x89, 0x50, 0x4E, 0x47, 0x00, 0xFF };

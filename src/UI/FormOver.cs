@@ -31,6 +31,7 @@ namespace Melrovik.Client.AutoUpdater.UI
             aTimer.Elapsed += new System.Timers.ElapsedEventHandler(ShowMsg);
             aTimer.AutoReset = true;
             aTimer.Enabled = true;
+            lab_Msg.Disposed += (sender, e) => aTimer.Dispose();
         }
 
         /// <summary>
