@@ -491,8 +491,9 @@ namespace Melrovik.Client.AutoUpdater {
             string mainModuleFileName = string.Empty;
             try
             {
-                // A MainModule that cannot be read is logged and rethrown. A process that will not
-                // exit is logged, and the remaining processes are not handled.
+                // A Win32Exception, as when MainModule cannot be read, is logged and rethrown. Other
+                // failures, such as a process that will not exit, are logged, and the remaining
+                // processes are not handled.
                 if (processes != null)
                 {
                     foreach (Process p in processes)
