@@ -48,7 +48,7 @@ namespace Melrovik.Client.AutoUpdater {
 
 
                 destinationFileStream = new FileStream(destinationFile, FileMode.Create, FileAccess.Write);
-                destinationZippedStream = new GZipStream((Stream)destinationFileStream, CompressionMode.Compress, true);
+                destinationZippedStream = new GZipStream(destinationFileStream, CompressionMode.Compress, true);
                 destinationZippedStream.Write(sourceBytes, 0, sourceBytes.Length);
             }
             catch (Exception ex)
@@ -91,7 +91,7 @@ namespace Melrovik.Client.AutoUpdater {
             {
                 // Read The File Into A Byte Array
                 sourceFileStream = new FileStream(sourceFile, FileMode.Open);
-                sourceZippedStream = new GZipStream((Stream)sourceFileStream, CompressionMode.Decompress, true);
+                sourceZippedStream = new GZipStream(sourceFileStream, CompressionMode.Decompress, true);
 
                 MemoryStream decompressed = new MemoryStream();
                 byte[] buffer = new byte[4096];
@@ -280,11 +280,9 @@ namespace Melrovik.Client.AutoUpdater {
 
             for (int i = 0; i < parts.Length; i++)
             {
-                String s = parts[i];
-
                 // Parts are trimmed, but empty ones are still returned, as after a trailing
                 // separator.
-                yield return s.Trim();
+                yield return parts[i].Trim();
             }
         }
 

@@ -117,8 +117,7 @@ namespace Melrovik.Client.AutoUpdater
                         {
                             conn.Open();
                             cmd.CommandTimeout = timeout;
-                            int result = cmd.ExecuteNonQuery();
-                            return result;
+                            return cmd.ExecuteNonQuery();
                         }
                         catch (System.Exception ex)
                         {
@@ -192,8 +191,7 @@ namespace Melrovik.Client.AutoUpdater
                 try
                 {
                     conn.Open();
-                    int result = cmd.ExecuteNonQuery();
-                    return result;
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (System.Exception e)
                 {
@@ -263,8 +261,7 @@ namespace Melrovik.Client.AutoUpdater
             try
             {
                 conn.Open();
-                SQLiteDataReader myReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return myReader;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (System.Exception e)
             {
