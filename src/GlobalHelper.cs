@@ -362,7 +362,7 @@ namespace Melrovik.Client.AutoUpdater {
             
             if (valueType.IsEnum)
             {
-                int longValue = 0;
+                int intValue = 0;
                 // Hex flags take at most 8 digits and are read as Int32, so "0xFFFFFFFF" becomes
                 // -1 before conversion to the enum.
                 if (value.StartsWith("0x") || value.StartsWith("0X"))
@@ -371,12 +371,12 @@ namespace Melrovik.Client.AutoUpdater {
                     if (val.Length > 8)
                         throw new FormatException("Flag HexToLong: " + value);
 
-                    longValue = Int32.Parse(val, NumberStyles.HexNumber);
-                    return Enum.ToObject(valueType, longValue);
+                    intValue = Int32.Parse(val, NumberStyles.HexNumber);
+                    return Enum.ToObject(valueType, intValue);
                 }
-                else if (Int32.TryParse(value, out longValue))
+                else if (Int32.TryParse(value, out intValue))
                 {
-                    return Enum.ToObject(valueType, longValue);
+                    return Enum.ToObject(valueType, intValue);
                 }
                 else
                 {
@@ -566,10 +566,10 @@ namespace Melrovik.Client.AutoUpdater {
         /// <returns></returns>
         public static Process[] GetNeedKillProcess()
         {
-            Process[] process1 = GlobalHelper.GetProcessesByName(UpdaterContext.Instance.Args.ProcessName);
-            Process[] process2 = GlobalHelper.GetProcessesByName("HouseClient.vshost");
+            Process[] clientProcesses = GlobalHelper.GetProcessesByName(UpdaterContext.Instance.Args.ProcessName);
+            Process[] vshostProcesses = GlobalHelper.GetProcessesByName("HouseClient.vshost");
             // MergerArray skips null results, so a failed lookup adds nothing.
-            Process[] allProcess = MergerArray(process1,process2);
+            Process[] allProcess = MergerArray(clientProcesses,vshostProcesses);
             List<Process> needKillProcess = new List<Process>();
             if(allProcess != null)
             {

@@ -325,7 +325,7 @@ namespace Melrovik.Client.AutoUpdater
                     conn.SetPassword(PASSWORD);
                 }
 
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
                     conn.Open();
@@ -333,14 +333,14 @@ namespace Melrovik.Client.AutoUpdater
                     adapter.SelectCommand.CommandTimeout = timeout;
                     // The first result set becomes table "ds". Further result sets become "ds1",
                     // "ds2" and so on.
-                    adapter.Fill(dt, "ds");
+                    adapter.Fill(ds, "ds");
                 }
                 catch (System.Exception e)
                 {
                     throw e;
                 }
 
-                return dt;
+                return ds;
             }
         }
 
